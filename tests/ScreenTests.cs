@@ -76,7 +76,7 @@ public class ScreenTests
     [Fact]
     public void OpenListsTheMailboxesInArrayOrderAndPrefillsTheMessage()
     {
-        var (screen, document, unit) = Open(25);
+        var (_, document, _) = Open(25);
         ScriptComboBox comboBox = (ScriptComboBox)document.Objects["ComboBox1"];
         Assert.Equal(new[] { "box0@example.com", "box1@example.com" }, comboBox.Items);
         Assert.Equal(0, comboBox.SelectedIndex);
@@ -124,7 +124,7 @@ public class ScreenTests
     [Fact]
     public void MailboxTagsComeInSlotOrderAndStayNullForAnUnknownIndex()
     {
-        var (screen, document, unit) = Open(2525);
+        var (screen, _, _) = Open(2525);
         ITagProperty[] tags = screen.GetTagsc1319a11_dbcb_44eb_b1af_4bcd4c46edaa(1);
         Assert.Equal(new object[] { "box1@example.com", "pass1", "127.0.0.1", 2525 }, tags.Select(tag => tag.ValueScript));
         ITagProperty[] missing = screen.GetTagsc1319a11_dbcb_44eb_b1af_4bcd4c46edaa(5);
@@ -164,10 +164,10 @@ public class ScreenTests
     [Fact]
     public void DisposeDisposesEveryWiredObjectAndSkipsMissingOnes()
     {
-        var (screen, document, unit) = Open(25);
+        var (screen, document, _) = Open(25);
         screen.Dispose();
         Assert.All(document.Objects.Values, wired => Assert.True(((ScriptObject)wired).IsDisposed));
-        var (partial, partialDocument, partialUnit) = Open(25, "Label5");
+        var (partial, partialDocument, _) = Open(25, "Label5");
         partial.Dispose();
         Assert.All(partialDocument.Objects.Values, wired => Assert.True(((ScriptObject)wired).IsDisposed));
     }
