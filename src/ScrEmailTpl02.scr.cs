@@ -402,7 +402,7 @@ namespace SmartView.CustomLogic
                 // receive a one-element array either way.
                 Dynamic_Tag_Var_For_Script_Passing[0] = ViewerTagManager.GetTagProperty("EMAIL[" + i + "].email;0", true);
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
@@ -452,7 +452,7 @@ namespace SmartView.CustomLogic
                 Dynamic_Tag_Var_For_Script_Passing[2] = ViewerTagManager.GetTagProperty("EMAIL[" + index + "].smtp;0", true);
                 Dynamic_Tag_Var_For_Script_Passing[3] = ViewerTagManager.GetTagProperty("EMAIL[" + index + "].port;0", true);
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
