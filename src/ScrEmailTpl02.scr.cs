@@ -240,7 +240,7 @@ namespace SmartView.CustomLogic
 
                 // Strips every '#' from the first segment, then keeps only the part of the tag
                 // name after the last '/'.
-                string resultExpr = getScreenTag(sr[0].Replace('#'.ToString(), ""))._Name.Split('/').Last();
+                string resultExpr = getScreenTag(sr[0].Replace("#", ""))._Name.Split('/').Last();
 
                 if (sr.Length > 1)
                 {
