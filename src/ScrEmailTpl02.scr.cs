@@ -234,19 +234,19 @@ namespace SmartView.CustomLogic
         {
             try
             {
-                string[] sr = new string[] { screenTagExpr };
+                string[] segments = new string[] { screenTagExpr };
                 if (screenTagExpr.Contains('.'))
-                    sr = screenTagExpr.Split('.');
+                    segments = screenTagExpr.Split('.');
 
                 // Strips every '#' from the first segment, then keeps only the part of the tag
                 // name after the last '/'.
-                string resultExpr = getScreenTag(sr[0].Replace("#", ""))._Name.Split('/').Last();
+                string resultExpr = getScreenTag(segments[0].Replace("#", ""))._Name.Split('/').Last();
 
-                if (sr.Length > 1)
+                if (segments.Length > 1)
                 {
-                    for (int i = 1; i < sr.Length; i++)
+                    for (int i = 1; i < segments.Length; i++)
                     {
-                        resultExpr += '.' + sr[i];
+                        resultExpr += '.' + segments[i];
                     }
                 }
                 return ScreenTagItem.NormalizeRuntimeCall(resultExpr);
