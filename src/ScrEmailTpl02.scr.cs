@@ -410,8 +410,7 @@ namespace SmartView.CustomLogic
         }
         public ITagProperty[] GetScreenTags688caf90_9ec5_45ba_849c_7c9b50bfe266(int i)
         {
-            ITagProperty[] Dynamic_Tag_Var_For_Script_Passing = new ITagProperty[0];
-            return Dynamic_Tag_Var_For_Script_Passing;
+            return new ITagProperty[0];
         }
 
         public void Button2_MouseUp(ILogicalUnit sender)
@@ -460,8 +459,7 @@ namespace SmartView.CustomLogic
         }
         public ITagProperty[] GetScreenTagsc1319a11_dbcb_44eb_b1af_4bcd4c46edaa(int index)
         {
-            ITagProperty[] Dynamic_Tag_Var_For_Script_Passing = new ITagProperty[0];
-            return Dynamic_Tag_Var_For_Script_Passing;
+            return new ITagProperty[0];
         }
 
         /// <summary>
@@ -476,13 +474,11 @@ namespace SmartView.CustomLogic
         }
         public ITagProperty[] GetTags1441ac19_d0cc_4652_820c_0d7448499778()
         {
-            ITagProperty[] Dynamic_Tag_Var_For_Script_Passing = new ITagProperty[0];
-            return Dynamic_Tag_Var_For_Script_Passing;
+            return new ITagProperty[0];
         }
         public ITagProperty[] GetScreenTags1441ac19_d0cc_4652_820c_0d7448499778()
         {
-            ITagProperty[] Dynamic_Tag_Var_For_Script_Passing = new ITagProperty[0];
-            return Dynamic_Tag_Var_For_Script_Passing;
+            return new ITagProperty[0];
         }
         public object Func____3d5d6521_da6b_4188_a213_5d30349a7024(ITagProperty[] Dynamic_Tag_Var_For_Script)
         {
@@ -491,13 +487,11 @@ namespace SmartView.CustomLogic
         }
         public ITagProperty[] GetTags3d5d6521_da6b_4188_a213_5d30349a7024()
         {
-            ITagProperty[] Dynamic_Tag_Var_For_Script_Passing = new ITagProperty[0];
-            return Dynamic_Tag_Var_For_Script_Passing;
+            return new ITagProperty[0];
         }
         public ITagProperty[] GetScreenTags3d5d6521_da6b_4188_a213_5d30349a7024()
         {
-            ITagProperty[] Dynamic_Tag_Var_For_Script_Passing = new ITagProperty[0];
-            return Dynamic_Tag_Var_For_Script_Passing;
+            return new ITagProperty[0];
         }
 
         public object Func____2554cf4d_c7d0_4edf_a7d5_bddec23438b2(ITagProperty[] Dynamic_Tag_Var_For_Script)
@@ -507,13 +501,11 @@ namespace SmartView.CustomLogic
         }
         public ITagProperty[] GetTags2554cf4d_c7d0_4edf_a7d5_bddec23438b2()
         {
-            ITagProperty[] Dynamic_Tag_Var_For_Script_Passing = new ITagProperty[0];
-            return Dynamic_Tag_Var_For_Script_Passing;
+            return new ITagProperty[0];
         }
         public ITagProperty[] GetScreenTags2554cf4d_c7d0_4edf_a7d5_bddec23438b2()
         {
-            ITagProperty[] Dynamic_Tag_Var_For_Script_Passing = new ITagProperty[0];
-            return Dynamic_Tag_Var_For_Script_Passing;
+            return new ITagProperty[0];
         }
 
         public object Func____5b6dd9f6_1aef_4c99_86f1_5c6e9aa4edb4(ITagProperty[] Dynamic_Tag_Var_For_Script)
@@ -523,13 +515,11 @@ namespace SmartView.CustomLogic
         }
         public ITagProperty[] GetTags5b6dd9f6_1aef_4c99_86f1_5c6e9aa4edb4()
         {
-            ITagProperty[] Dynamic_Tag_Var_For_Script_Passing = new ITagProperty[0];
-            return Dynamic_Tag_Var_For_Script_Passing;
+            return new ITagProperty[0];
         }
         public ITagProperty[] GetScreenTags5b6dd9f6_1aef_4c99_86f1_5c6e9aa4edb4()
         {
-            ITagProperty[] Dynamic_Tag_Var_For_Script_Passing = new ITagProperty[0];
-            return Dynamic_Tag_Var_For_Script_Passing;
+            return new ITagProperty[0];
         }
 
         public object Func____53d5ce71_9af8_42f1_9c0c_369308575062(ITagProperty[] Dynamic_Tag_Var_For_Script)
@@ -539,13 +529,11 @@ namespace SmartView.CustomLogic
         }
         public ITagProperty[] GetTags53d5ce71_9af8_42f1_9c0c_369308575062()
         {
-            ITagProperty[] Dynamic_Tag_Var_For_Script_Passing = new ITagProperty[0];
-            return Dynamic_Tag_Var_For_Script_Passing;
+            return new ITagProperty[0];
         }
         public ITagProperty[] GetScreenTags53d5ce71_9af8_42f1_9c0c_369308575062()
         {
-            ITagProperty[] Dynamic_Tag_Var_For_Script_Passing = new ITagProperty[0];
-            return Dynamic_Tag_Var_For_Script_Passing;
+            return new ITagProperty[0];
         }
 
         public object Func____5ab853aa_5157_4e62_8e6f_2ac3b95b8afb(ITagProperty[] Dynamic_Tag_Var_For_Script)
@@ -555,13 +543,11 @@ namespace SmartView.CustomLogic
         }
         public ITagProperty[] GetTags5ab853aa_5157_4e62_8e6f_2ac3b95b8afb()
         {
-            ITagProperty[] Dynamic_Tag_Var_For_Script_Passing = new ITagProperty[0];
-            return Dynamic_Tag_Var_For_Script_Passing;
+            return new ITagProperty[0];
         }
         public ITagProperty[] GetScreenTags5ab853aa_5157_4e62_8e6f_2ac3b95b8afb()
         {
-            ITagProperty[] Dynamic_Tag_Var_For_Script_Passing = new ITagProperty[0];
-            return Dynamic_Tag_Var_For_Script_Passing;
+            return new ITagProperty[0];
         }
 
         /// <summary>
